@@ -2,6 +2,7 @@ using RaltaLia;
 using RaltaLia.Instruments;
 using RaltaLia.Instruments.LVAnalogOutput;
 using RaltaLia.LVDacEms.LVEmsCommon;
+using LVEmsAnalogOutput = RaltaLia.LVDacEms.LVEmsCommon.LVEmsAnalogOutput;
 using System.Windows.Forms;
 using System.Drawing;
 using RaltaLia.Settings;

@@ -29,8 +29,8 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         {
             this.parentWindow = parent;
             InitializeComponent();
-            this.analogOutputSettingsPanel.Show(this.dockPanel);
             this.graphicPanel.Show(this.dockPanel);
+            this.analogOutputSettingsPanel.Show(this.dockPanel);
         }
 
         public int AnalogOutputIndex
@@ -70,6 +70,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         {
             this.settingsAnalogOutput.UnitsChanged(units);
             this.graphicPanel.UnitsChanged(units);
+            this.analogOutputSettingsPanel.Refresh();
         }
 
         /// <summary>
@@ -83,7 +84,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
             setting = new ArrayList();
             foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(this.settingsAnalogOutput))
             {
-                setting.Add(new string[] { property.DisplayName, property.GetValue(this.settingsAnalogOutput).ToString() });
+                setting.Add(this.TableEntry(property));
             }
         }
 
@@ -96,11 +97,20 @@ namespace RaltaLia.Instruments.LVAnalogOutput
             string[] names = (FunctionType)this.settingsAnalogOutput["Function"].Value == FunctionType.DC
                 ? new string[] { "CommandValue" }
                 : new string[] { "Waveform", "Frequency", "Amplitude", "Status" };
+            PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(this.settingsAnalogOutput);
             data = new ArrayList();
             foreach (string name in names)
             {
-                data.Add(new string[] { this.settingsAnalogOutput[name].DisplayName, this.settingsAnalogOutput[name].Value.ToString() });
+                data.Add(this.TableEntry(properties[name]));
             }
+        }
+
+        /// <summary>
+        /// A setting's display name and its value as the settings panel shows it.
+        /// </summary>
+        private string[] TableEntry(PropertyDescriptor property)
+        {
+            return new string[] { property.DisplayName, property.Converter.ConvertToString(property.GetValue(this.settingsAnalogOutput)) };
         }
 
         /// <summary>

@@ -42,12 +42,21 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         {
             base.OnTranslate(paramSender, paramEvent);
             this.settings.UpdateCommandName();
-            this.propertyGrid.SelectedObject = this.settings;
+            this.Refresh();
+        }
+
+        /// <summary>
+        /// Lists the settings again, as they are now visible and named.
+        /// </summary>
+        public override void Refresh()
+        {
+            base.Refresh();
+            this.propertyGrid.Refresh();
         }
 
         private void OnSettingsChanged(object sender, SettingEventArgs args)
         {
-            this.propertyGrid.SelectedObject = this.settings;
+            this.Refresh();
         }
 
         #region ------------------ Windows Forms Designer generated code -------------------

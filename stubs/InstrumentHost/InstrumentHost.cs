@@ -109,7 +109,15 @@ namespace InstrumentHost
             // The acquisition server; the same channel receives the instrument's event callbacks.
             var serverSinks = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full };
             IDictionary props = new Hashtable { { "name", "InstrumentHost" }, { "port", acqPort } };
-            ChannelServices.RegisterChannel(new TcpChannel(props, new BinaryClientFormatterSinkProvider(), serverSinks), false);
+            try
+            {
+                ChannelServices.RegisterChannel(new TcpChannel(props, new BinaryClientFormatterSinkProvider(), serverSinks), false);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("cannot serve on port {0}: {1}", acqPort, e.Message);
+                return 1;
+            }
             RemotingServices.Marshal(new AcqFactory(), "LVDacEmsAcq.rem", typeof(IFactory));
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -122,22 +130,34 @@ namespace InstrumentHost
             var info = new ProcessStartInfo(exe, arguments) { UseShellExecute = false };
             Console.WriteLine("starting {0} {1}", exe, arguments);
             child = Process.Start(info);
-            new Thread(() =>
-            {
-                child.WaitForExit();
-                Console.WriteLine("instrument ended (exit code {0})", child.ExitCode);
-                Environment.Exit(0);
-            }) { IsBackground = true }.Start();
 
             var factory = (IFactory)Activator.GetObject(typeof(IFactory), "tcp://localhost:" + port + "/LVAnalogOutputFactory.rem");
             instrument = Retry(() => (IInstrument)factory.CreateInstance(typeof(IInstrument), null));
-            instrument.Loaded += sink.OnLoaded;
-            instrument.Closing += sink.OnClosing;
-            instrument.AskingData += sink.OnAskingData;
-            ((ISavingStateInstrument)instrument).SavingState += sink.OnSavingState;
-            proxy = Retry(() => (IWindowsFormProxy)factory.CreateInstance(typeof(IWindowsFormProxy), null));
+            if (instrument != null)
+            {
+                instrument.Loaded += sink.OnLoaded;
+                instrument.Closing += sink.OnClosing;
+                instrument.AskingData += sink.OnAskingData;
+                ((ISavingStateInstrument)instrument).SavingState += sink.OnSavingState;
+                proxy = Retry(() => (IWindowsFormProxy)factory.CreateInstance(typeof(IWindowsFormProxy), null));
+            }
+            if (proxy == null)
+            {
+                try { child.Kill(); } catch (Exception) { }
+                return 1;
+            }
             Console.WriteLine("connected to the instrument on port {0}", port);
 
+            // Commands come on a thread of their own; the host ends when the instrument's process does.
+            new Thread(ReadCommands) { IsBackground = true }.Start();
+            child.WaitForExit();
+            Console.WriteLine("instrument ended (exit code {0})", child.ExitCode);
+            return 0;
+        }
+
+        /// <summary>Runs one command a line until standard input ends.</summary>
+        private static void ReadCommands()
+        {
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -154,15 +174,13 @@ namespace InstrumentHost
                     Console.WriteLine("error: " + e.Message);
                 }
             }
-            Thread.Sleep(Timeout.Infinite); // Standard input ended: wait for the instrument to end.
-            return 0;
         }
 
         /// <summary>Asks every 200 ms, for about 60 s, until the instrument answers non-null.</summary>
         private static T Retry<T>(Func<T> ask) where T : class
         {
             Exception last = null;
-            for (int i = 0; i < 300; i++)
+            for (int i = 0; i < 300 && !child.HasExited; i++)
             {
                 try
                 {
@@ -177,8 +195,6 @@ namespace InstrumentHost
                 Thread.Sleep(200);
             }
             Console.WriteLine("the instrument did not answer" + (last != null ? ": " + last.Message : ""));
-            try { child.Kill(); } catch (Exception) { }
-            Environment.Exit(1);
             return null;
         }
 
@@ -246,9 +262,7 @@ namespace InstrumentHost
                     proxy.Close();
                     break;
                 case "quit 1":
-                    try { child.Kill(); } catch (Exception) { }
-                    Console.WriteLine("quit");
-                    Environment.Exit(0);
+                    child.Kill(); // Main then sees the instrument's process end.
                     break;
                 default:
                     return false;

@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
+using System.Reflection;
 
 namespace RaltaLia.Settings
 {
@@ -27,6 +29,22 @@ namespace RaltaLia.Settings
                 }
             }
             return new StandardValuesCollection(values);
+        }
+
+        /// <summary>An aliased value reads as its first declared name.</summary>
+        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+        {
+            if (destinationType == typeof(string) && value != null && value.GetType() == this.EnumType)
+            {
+                foreach (FieldInfo field in this.EnumType.GetFields(BindingFlags.Public | BindingFlags.Static))
+                {
+                    if (field.GetValue(null).Equals(value))
+                    {
+                        return field.Name;
+                    }
+                }
+            }
+            return base.ConvertTo(context, culture, value, destinationType);
         }
     }
 

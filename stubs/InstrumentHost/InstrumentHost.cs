@@ -59,14 +59,8 @@ namespace InstrumentHost
     /// <summary>Receives the instrument's events and prints one line for each.</summary>
     public class EventSink : MarshalByRefObject
     {
-        private object lastState;
-
         /// <summary>The last saved record, from SavingState or from the save command.</summary>
-        public object LastState
-        {
-            get { lock (this) return lastState; }
-            set { lock (this) lastState = value; }
-        }
+        public volatile object LastState;
 
         public void OnLoaded(LVInstrumentEventArgs e) { Console.WriteLine("event Loaded: index {0}", e.Index); }
 

@@ -30,6 +30,9 @@ namespace RaltaLia.Localization
 
         public static void SetLanguage(string language)
         {
+            // For the whole application: a call marshalled onto the UI thread may run under the
+            // caller's culture, which is restored after it.
+            CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo(language);
             Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(language);
             foreach (DictionaryEntry entry in new Hashtable(LanguagePropertyProviderHashtable))
             {

@@ -59,8 +59,19 @@ namespace RaltaLia.Windows.Forms
     {
     }
 
+    /// <summary>A label that draws its text even where the font is taller than the label.</summary>
     public class LVLabel : Label
     {
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            TextFormatFlags flags = TextFormatFlags.NoClipping | TextFormatFlags.NoPadding;
+            string align = TextAlign.ToString();
+            if (align.EndsWith("Center"))
+                flags |= TextFormatFlags.HorizontalCenter;
+            else if (align.EndsWith("Right"))
+                flags |= TextFormatFlags.Right;
+            TextRenderer.DrawText(e.Graphics, Text, Font, ClientRectangle, ForeColor, flags);
+        }
     }
 
     /// <summary>A picture box; the maker's draws its image smoothed.</summary>

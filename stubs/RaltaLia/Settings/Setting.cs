@@ -237,9 +237,6 @@ namespace RaltaLia.Settings
         /// <summary>The translated category, or null when the property has no Translation attribute.</summary>
         public string Category => this.Translate(this.translation?.CategoryKey);
 
-        /// <summary>The translated description, or null when there is none.</summary>
-        public string Description => this.Translate(this.translation?.DescriptionKey);
-
         private string Translate(string key) => string.IsNullOrEmpty(key) ? null : Setting.Translate(this.translation.ResourceClass, key);
     }
 
@@ -260,8 +257,6 @@ namespace RaltaLia.Settings
         public override string DisplayName => this.item.DisplayName;
 
         public override string Category => this.item.Category ?? base.Category;
-
-        public override string Description => this.item.Description ?? base.Description;
 
         public override Type ComponentType => this.item.Owner.GetType();
 

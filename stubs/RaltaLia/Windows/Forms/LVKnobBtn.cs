@@ -1,7 +1,7 @@
 // Stands in for the maker's knob control (RaltaLia.Windows.Forms.LVKnobBtn), written from its callers:
 // a potentiometer-like knob whose pointer sweeps from MinAngle to MaxAngle (degrees measured clockwise from
-// the bottom, so 30..330 leaves a gap at the bottom), dragged with the mouse, stepped with two arrow buttons
-// or the arrow keys, with a value readout below it.
+// the bottom, so 30..330 leaves a gap at the bottom), dragged with the mouse, stepped with two arrow buttons,
+// with a value readout below it.
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -13,11 +13,7 @@ namespace RaltaLia.Windows.Forms
     public enum DragType
     {
         /// <summary>Moving the mouse up increases the value, down decreases it.</summary>
-        UpDown,
-        /// <summary>Moving the mouse right increases the value, left decreases it.</summary>
-        LeftRight,
-        /// <summary>The pointer follows the mouse around the knob's centre.</summary>
-        Circular
+        UpDown
     }
 
     public delegate void KnobButtonChanged(KnobButtonEventArgs e);
@@ -32,7 +28,7 @@ namespace RaltaLia.Windows.Forms
 
     public class LVKnobBtn : UserControl
     {
-        // Pixels of vertical (or horizontal) drag that sweep the whole range.
+        // Pixels of vertical drag that sweep the whole range.
         private const float DragPixelsPerRange = 200f;
         private const int ArrowWidth = 18;
 
@@ -49,7 +45,7 @@ namespace RaltaLia.Windows.Forms
         public LVKnobBtn()
         {
             SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint
-                | ControlStyles.ResizeRedraw | ControlStyles.Selectable, true);
+                | ControlStyles.ResizeRedraw, true);
             Size = new Size(95, 136);
         }
 
@@ -176,7 +172,7 @@ namespace RaltaLia.Windows.Forms
             RectangleF bodyRect = new RectangleF(c.X - body, c.Y - body, 2 * body, 2 * body);
             using (LinearGradientBrush fill = new LinearGradientBrush(bodyRect, SystemColors.ControlLightLight, SystemColors.ControlDark, 60f))
                 g.FillEllipse(fill, bodyRect);
-            using (Pen rim = new Pen(SystemColors.ControlDarkDark, Focused ? 2f : 1f))
+            using (Pen rim = new Pen(SystemColors.ControlDarkDark, 1f))
                 g.DrawEllipse(rim, bodyRect);
             using (Pen pointer = new Pen(Enabled ? Color.FromArgb(200, 40, 30) : SystemColors.GrayText, 3f))
             {
@@ -221,14 +217,12 @@ namespace RaltaLia.Windows.Forms
         {
             base.OnMouseDown(e);
             if (e.Button != MouseButtons.Left || !Enabled) return;
-            if (CanFocus) Focus();
             if (showArrows && LeftArrowRect.Contains(e.Location)) { Step(-1); return; }
             if (showArrows && RightArrowRect.Contains(e.Location)) { Step(1); return; }
             dragging = true;
             dragStart = e.Location;
             dragStartValue = value;
             Capture = true;
-            if (dragType == DragType.Circular) DragTo(e.Location);
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
@@ -248,47 +242,7 @@ namespace RaltaLia.Windows.Forms
 
         private void DragTo(Point p)
         {
-            float range = maxValue - minValue;
-            if (dragType == DragType.Circular)
-            {
-                PointF c = Center;
-                float a = (float)(Math.Atan2(-(p.X - c.X), p.Y - c.Y) * 180.0 / Math.PI);
-                if (a < 0) a += 360;
-                if (a < minAngle || a > maxAngle)
-                    a = (minAngle - a + 360) % 360 <= (a - maxAngle + 360) % 360 ? minAngle : maxAngle;
-                float f = maxAngle > minAngle ? (a - minAngle) / (maxAngle - minAngle) : 0f;
-                SetValue(Snap(minValue + (invert ? 1 - f : f) * range), true);
-                return;
-            }
-            int pixels = dragType == DragType.UpDown ? dragStart.Y - p.Y : p.X - dragStart.X;
-            SetValue(Snap(dragStartValue + pixels * range / DragPixelsPerRange), true);
+            SetValue(Snap(dragStartValue + (dragStart.Y - p.Y) * (maxValue - minValue) / DragPixelsPerRange), true);
         }
-
-        protected override bool IsInputKey(Keys keyData)
-        {
-            switch (keyData & Keys.KeyCode)
-            {
-                case Keys.Up: case Keys.Down: case Keys.Left: case Keys.Right: return true;
-            }
-            return base.IsInputKey(keyData);
-        }
-
-        protected override void OnKeyDown(KeyEventArgs e)
-        {
-            base.OnKeyDown(e);
-            switch (e.KeyCode)
-            {
-                case Keys.Up: case Keys.Right: Step(1); e.Handled = true; break;
-                case Keys.Down: case Keys.Left: Step(-1); e.Handled = true; break;
-                case Keys.PageUp: Step(10); e.Handled = true; break;
-                case Keys.PageDown: Step(-10); e.Handled = true; break;
-                case Keys.Home: Value = minValue; e.Handled = true; break;
-                case Keys.End: Value = maxValue; e.Handled = true; break;
-            }
-        }
-
-        protected override void OnGotFocus(EventArgs e) { base.OnGotFocus(e); Invalidate(); }
-        protected override void OnLostFocus(EventArgs e) { base.OnLostFocus(e); Invalidate(); }
-        protected override void OnEnabledChanged(EventArgs e) { base.OnEnabledChanged(e); Invalidate(); }
     }
 }

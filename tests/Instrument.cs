@@ -4,10 +4,12 @@
 // channel, which a process can do once: all the in-process tests share this one instrument.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
@@ -18,7 +20,6 @@ using RaltaLia.AcqInterfaces;
 using RaltaLia.Instruments.LVAnalogOutput;
 using RaltaLia.LVDacEms.LVEmsCommon;
 using RaltaLia.LVDacEms.LVEmsCommon.LVEmsAnalogOutput;
-using Xunit;
 
 public sealed class InstrumentFixture : IDisposable
 {
@@ -63,7 +64,7 @@ public class Agent : MarshalByRefObject
 {
     public void Serve(int acqPort)
     {
-        Console.SetOut(TextWriter.Synchronized(I.DeviceLog));
+        Console.SetOut(I.DeviceOut);
         var server = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full };
         var props = new Hashtable { { "name", "tests.acq" }, { "port", acqPort } };
         ChannelServices.RegisterChannel(new TcpChannel(props, new BinaryClientFormatterSinkProvider(), server), false);
@@ -77,13 +78,13 @@ public class Agent : MarshalByRefObject
         IInstrument instrument = null;
         for (int i = 0; i < 3000 && instrument == null; i++, Thread.Sleep(10))
             instrument = (IInstrument)factory.CreateInstance(typeof(IInstrument), null);
-        Assert.NotNull(instrument);
+        if (instrument == null) throw new Exception("the instrument did not start");
         var loaded = new ManualResetEvent(false);
-        instrument.Loaded += e => { I.LoadedIndex = e.Index; loaded.Set(); };
-        Assert.True(loaded.WaitOne(30000), "Loaded not raised");
+        instrument.Loaded += e => loaded.Set();
+        if (!loaded.WaitOne(30000)) throw new Exception("Loaded not raised");
         I.Proxy = (IWindowsFormProxy)factory.CreateInstance(typeof(IWindowsFormProxy), null);
         I.Form = (LVAnalogOutputModuleForm)LVApp.GetApp(typeof(LVAnalogOutput)).MainForm;
-        I.Panel = I.Ui(() => I.Find<LVAnalogOutputGraphicPanel>(I.Form));
+        I.Panel = (LVAnalogOutputGraphicPanel)I.Ui(() => I.Find(I.Form, c => c is LVAnalogOutputGraphicPanel));
     }
 
     public void Run(Action body)
@@ -98,31 +99,73 @@ public class Agent : MarshalByRefObject
 /// <summary>The instrument's parts and the host's handle, as seen from the instrument's domain.</summary>
 public static class I
 {
-    public static readonly StringWriter DeviceLog = new StringWriter();
-    public static int LoadedIndex = -1;
+    private static readonly StringWriter DeviceLog = new StringWriter();
+    public static readonly TextWriter DeviceOut = TextWriter.Synchronized(DeviceLog); // locks itself
+    public static readonly List<string> MessageBoxes = new List<string>();
     public static IWindowsFormProxy Proxy;
     public static LVAnalogOutputModuleForm Form;
     public static LVAnalogOutputGraphicPanel Panel;
     public static LVAnalogOutputSettings S { get { return Form.SettingsAnalogOutput; } }
 
-    public static void Ui(Action a) { Form.Invoke(a); }
-    public static T Ui<T>(Func<T> f) { return (T)Form.Invoke(f); }
+    /// <summary>
+    /// Runs the action on the UI thread and waits for it; a message box that it shows meanwhile
+    /// is closed, its text kept in MessageBoxes.
+    /// </summary>
+    public static void Ui(Action a)
+    {
+        IAsyncResult done = Form.BeginInvoke(a);
+        while (!done.AsyncWaitHandle.WaitOne(50))
+        {
+            var box = (Form)Form.Invoke(new Func<Form>(() =>
+                Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")));
+            if (box == null) continue;
+            FieldInfo text = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+            MessageBoxes.Add((string)text?.GetValue(box) ?? box.Text);
+            Form.Invoke(new Action(box.Close));
+        }
+        Form.EndInvoke(done);
+    }
+
+    public static T Ui<T>(Func<T> f) { T r = default(T); Ui(() => { r = f(); }); return r; }
     public static void Set(string name, object value) { Ui(() => S[name].Value = value); }
-    public static object Get(string name) { return S[name].Value; }
+    public static object Get(string name) { return Ui(() => S[name].Value); }
 
     /// <summary>The device's lines written while the action runs on the UI thread.</summary>
     public static string Device(Action a)
     {
-        lock (DeviceLog) DeviceLog.GetStringBuilder().Clear();
+        lock (DeviceOut) DeviceLog.GetStringBuilder().Clear();
         Ui(a);
-        lock (DeviceLog) return DeviceLog.ToString();
+        lock (DeviceOut) return DeviceLog.ToString();
     }
 
-    public static T Find<T>(Control parent) where T : Control
+    /// <summary>A known state: English, SI units, DC on the Voltage preset, the knob, defaults.</summary>
+    public static void Reset()
+    {
+        Proxy.SetLanguage("en");
+        Ui(() =>
+        {
+            S["CommandName"].Value = CommandName.Frequency; // a new preset resets ranges, voltages, step
+            S["CommandName"].Value = CommandName.Voltage;
+        });
+        Proxy.UnitsChanged((int)LVEmsGlobal.UnitsEnum.SI);
+        Ui(() =>
+        {
+            S["Function"].Value = FunctionType.DC;
+            S["ButtonType"].Value = ButtonType.Knob;
+            S["CommandValue"].Value = 0f;
+            S["Waveform"].Value = Waveform.Sine;
+            S["Frequency"].Value = 30f;
+            S["Amplitude"].Value = 5f;
+            S["Status"].Value = StartStopStatus.Stopped;
+        });
+        MessageBoxes.Clear();
+    }
+
+    public static Control Find(Control parent, Func<Control, bool> match)
     {
         foreach (Control c in parent.Controls)
         {
-            T found = c as T ?? Find<T>(c);
+            Control found = match(c) ? c : Find(c, match);
             if (found != null) return found;
         }
         return null;

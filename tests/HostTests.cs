@@ -12,7 +12,7 @@ public class HostTests
     [Fact]
     public void HostStartsTheInstrumentAndClosesItWithItsSavedState()
     {
-        var info = new ProcessStartInfo("mono", "InstrumentHost.exe 0 " + InstrumentFixture.FreePort())
+        var info = new ProcessStartInfo("mono", "InstrumentHost.exe 0 " + InstrumentHost.Program.FreePort())
         {
             WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
             UseShellExecute = false,

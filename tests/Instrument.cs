@@ -3,17 +3,10 @@
 // on an STA thread, with the acquisition server served from that domain. Main registers a named
 // channel, which a process can do once: all the in-process tests share this one instrument.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Runtime.Remoting;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Tcp;
-using System.Runtime.Serialization.Formatters;
 using System.Threading;
 using System.Windows.Forms;
 using RaltaLia.AcqInterfaces;
@@ -31,7 +24,7 @@ public sealed class InstrumentFixture : IDisposable
         string bin = AppDomain.CurrentDomain.BaseDirectory; // the output folder (the tests run shadow-copied)
         AppDomain domain = AppDomain.CreateDomain("instrument", null, new AppDomainSetup { ApplicationBase = bin });
         agent = (Agent)domain.CreateInstanceAndUnwrap(typeof(Agent).Assembly.FullName, typeof(Agent).FullName);
-        int acqPort = FreePort(), clientPort = FreePort();
+        int acqPort = InstrumentHost.Program.FreePort(), clientPort = InstrumentHost.Program.FreePort();
         agent.Serve(acqPort);
         string[] args = { "tcp://localhost:" + acqPort + "/LVDacEmsAcq.rem", "0", clientPort.ToString(), "0", "0" };
         main = new Thread(() => domain.ExecuteAssembly(Path.Combine(bin, "LVAnalogOutput.exe"), args)) { IsBackground = true };
@@ -48,15 +41,6 @@ public sealed class InstrumentFixture : IDisposable
         agent.Run(() => I.Proxy.Close());
         main.Join(10000);
     }
-
-    public static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
 }
 
 /// <summary>Lives in the instrument's domain: serves the acquisition server and subscribes as the host does.</summary>
@@ -65,10 +49,7 @@ public class Agent : MarshalByRefObject
     public void Serve(int acqPort)
     {
         Console.SetOut(I.DeviceOut);
-        var server = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full };
-        var props = new Hashtable { { "name", "tests.acq" }, { "port", acqPort } };
-        ChannelServices.RegisterChannel(new TcpChannel(props, new BinaryClientFormatterSinkProvider(), server), false);
-        RemotingServices.Marshal(new InstrumentHost.AcqFactory(), "LVDacEmsAcq.rem", typeof(IFactory));
+        InstrumentHost.Program.ServeAcquisition(acqPort);
     }
 
     /// <summary>Subscribes to Loaded at once (the instrument waits about a second), then waits for it.</summary>

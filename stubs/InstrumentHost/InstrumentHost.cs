@@ -100,24 +100,17 @@ namespace InstrumentHost
                 return 2;
             }
 
-            // The acquisition server; the same channel receives the instrument's event callbacks.
-            var serverSinks = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full };
-            IDictionary props = new Hashtable { { "name", "InstrumentHost" }, { "port", acqPort } };
             try
             {
-                ChannelServices.RegisterChannel(new TcpChannel(props, new BinaryClientFormatterSinkProvider(), serverSinks), false);
+                ServeAcquisition(acqPort);
             }
             catch (Exception e)
             {
                 Console.WriteLine("cannot serve on port {0}: {1}", acqPort, e.Message);
                 return 1;
             }
-            RemotingServices.Marshal(new AcqFactory(), "LVDacEmsAcq.rem", typeof(IFactory));
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = FreePort();
 
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LVAnalogOutput.exe");
             string arguments = string.Format("tcp://localhost:{0}/LVDacEmsAcq.rem 0 {1} {2} 0", acqPort, port, outputIndex);
@@ -147,6 +140,28 @@ namespace InstrumentHost
             child.WaitForExit();
             Console.WriteLine("instrument ended (exit code {0})", child.ExitCode);
             return 0;
+        }
+
+        /// <summary>
+        /// Serves the acquisition server's factory on the port; the same channel receives the
+        /// instrument's event callbacks.
+        /// </summary>
+        public static void ServeAcquisition(int acqPort)
+        {
+            var serverSinks = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full };
+            IDictionary props = new Hashtable { { "name", "InstrumentHost" }, { "port", acqPort } };
+            ChannelServices.RegisterChannel(new TcpChannel(props, new BinaryClientFormatterSinkProvider(), serverSinks), false);
+            RemotingServices.Marshal(new AcqFactory(), "LVDacEmsAcq.rem", typeof(IFactory));
+        }
+
+        /// <summary>A loopback port that nothing listens on now.</summary>
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         /// <summary>Runs one command a line until standard input ends.</summary>

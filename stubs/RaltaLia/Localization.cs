@@ -32,8 +32,9 @@ namespace RaltaLia.Localization
         {
             // For the whole application: a call marshalled onto the UI thread may run under the
             // caller's culture, which is restored after it.
-            CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.GetCultureInfo(language);
-            Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(language);
+            CultureInfo culture = CultureInfo.GetCultureInfo(language);
+            CultureInfo.DefaultThreadCurrentUICulture = culture;
+            Thread.CurrentThread.CurrentUICulture = culture;
             foreach (DictionaryEntry entry in new Hashtable(LanguagePropertyProviderHashtable))
             {
                 ITranslatableContainer container = (ITranslatableContainer)entry.Key;

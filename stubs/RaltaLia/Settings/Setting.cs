@@ -85,8 +85,7 @@ namespace RaltaLia.Settings
                     foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
                     {
                         Type type = assembly.GetType(resourceClass, false);
-                        PropertyInfo property = type?.GetProperty("ResourceManager", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-                        manager = property?.GetValue(null, null) as ResourceManager;
+                        manager = type == null ? null : RaltaLia.Windows.Forms.LVThreadSafe.GetResourceManager(type);
                         if (manager != null)
                         {
                             resourceManagers.Add(resourceClass, manager);

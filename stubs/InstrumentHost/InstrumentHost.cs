@@ -122,6 +122,8 @@ namespace InstrumentHost
             instrument = Retry(() => (IInstrument)factory.CreateInstance(typeof(IInstrument), null));
             if (instrument != null)
             {
+                // Printed before subscribing: the instrument raises Loaded as soon as one subscribes.
+                Console.WriteLine("connected to the instrument on port {0}", port);
                 instrument.Loaded += sink.OnLoaded;
                 instrument.Closing += sink.OnClosing;
                 instrument.AskingData += sink.OnAskingData;
@@ -133,7 +135,6 @@ namespace InstrumentHost
                 try { child.Kill(); } catch (Exception) { }
                 return 1;
             }
-            Console.WriteLine("connected to the instrument on port {0}", port);
 
             // Commands come on a thread of their own; the host ends when the instrument's process does.
             new Thread(ReadCommands) { IsBackground = true }.Start();

@@ -33,36 +33,27 @@ namespace RaltaLia.Acq
     public delegate IAcqDataProvider InitializeAcq();
     public delegate void UpdateData(LVAcqData[] data);
 
-    /// <summary>Gets its data provider from the init callback on a thread of its own.</summary>
+    /// <summary>Calls the init callback on a thread of its own; no data comes, so update is never called.</summary>
     public class LVAcqClient : IAcqClient
     {
         private readonly InitializeAcq init;
-        private readonly UpdateData update;
-        private IAcqDataProvider provider;
 
         public LVAcqClient(InitializeAcq init, UpdateData update)
         {
             this.init = init;
-            this.update = update;
         }
 
         public void ResumeThread()
         {
-            new Thread(() => provider = init()) { IsBackground = true }.Start();
+            new Thread(() => init()) { IsBackground = true }.Start();
         }
     }
 
+    /// <summary>Sends no data: nothing in the instrument reads any.</summary>
     public class LVBasicAcqDataProvider : MarshalByRefObject, IAcqDataProvider
     {
-        private Type dataType;
-        private int index;
-        private int count;
-
         public void InitDataReception(Type dataType, int index, int count)
         {
-            this.dataType = dataType;
-            this.index = index;
-            this.count = count;
         }
 
         public override object InitializeLifetimeService() { return null; }

@@ -161,7 +161,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 				analogOutputModule = new LVAnalogOutputModule((IntPtr) Convert.ToInt32(args[1]), new LVAnalogOutputSettings(), acqInterfacePortNumber);
 				analogOutputModule.ClientPort = clientPortNumber;
 				analogOutputModule.Initialize();
-				analogOutput = new LVAnalogOutput(analogOutputModule, args[0], args[1], System.Convert.ToInt32(args[3]));			
+				analogOutput = new LVAnalogOutput(analogOutputModule, args[0], args[1], args.Length > 3 ? System.Convert.ToInt32(args[3]) : 0);			
 			}
 			else
 			{
@@ -170,10 +170,11 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 				analogOutput = new LVAnalogOutput(analogOutputModule, "tcp://localhost:" + 
 					9165.ToString() + "/LVDacEmsAcq.rem", "", 0);
 			}
-			((LVAnalogOutputModuleForm)analogOutputModule.ModuleForm).SetModule9063Index(Convert.ToInt32(args[4]));
-			analogOutputModule.SetModule9063Index(Convert.ToInt32(args[4]));
+			int module9063Index = args.Length > 4 ? Convert.ToInt32(args[4]) : 0;
+			((LVAnalogOutputModuleForm)analogOutputModule.ModuleForm).SetModule9063Index(module9063Index);
+			analogOutputModule.SetModule9063Index(module9063Index);
 
-			LVEmsDaiController controller = (LVEmsDaiController) analogOutputModule.AcqFactory.GetMultiInstanceOf(typeof (IEmsDaiController), Convert.ToInt32(args[4]));
+			LVEmsDaiController controller = (LVEmsDaiController) analogOutputModule.AcqFactory.GetMultiInstanceOf(typeof (IEmsDaiController), module9063Index);
 			if (controller.GetConnectionMode() == ModuleConnectionMode.OneModule)
 			{
 				analogOutputModule.ModuleForm.ShowInTaskbar = true;

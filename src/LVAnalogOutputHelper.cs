@@ -79,31 +79,36 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         }
         /// <summary>
         /// Copies every setting and the window geometry into the record passed by ref. Unlike
-        /// AssignValuesToSettings it takes no lock and does not marshal to the UI thread.
+        /// AssignValuesToSettings it does not marshal to the UI thread; it takes the same lock.
         /// </summary>
         public void AssignSettingsToValues(ref LVAnalogOutputSerializable analogOutputSerialize)
         {
             LVAnalogOutputModuleForm moduleForm = (LVAnalogOutputModuleForm)LVAnalogOutput.GetApp().MainForm;
             LVAnalogOutputSettings settings = moduleForm.SettingsAnalogOutput;
-            // Enum settings are stored as int and numeric settings as float, matching the casts
-            // used when the record is applied.
-            analogOutputSerialize.FunctionType = (int)settings["Function"].Value;
-            analogOutputSerialize.CommandName = (int)settings["CommandName"].Value;
-            analogOutputSerialize.CommandNameImp = (int)settings["CommandNameImp"].Value;
-            analogOutputSerialize.MaxCommand = (float)settings["MaxCommand"].Value;
-            analogOutputSerialize.VoltageForMaxCommand = (float)settings["VoltageForMaxCommand"].Value;
-            analogOutputSerialize.MinCommand = (float)settings["MinCommand"].Value;
-            analogOutputSerialize.VoltageForMinCommand = (float)settings["VoltageForMinCommand"].Value;
-            analogOutputSerialize.CommandStep = (float)settings["CommandStep"].Value;
-            analogOutputSerialize.CommandValue = (float)settings["CommandValue"].Value;
-            analogOutputSerialize.Waveform = (int)settings["Waveform"].Value;
-            analogOutputSerialize.Frequency = (float)settings["Frequency"].Value;
-            analogOutputSerialize.Amplitude = (float)settings["Amplitude"].Value;
-            analogOutputSerialize.Status = (int)settings["Status"].Value;
-            // Units is saved from the settings object itself rather than from the indexed entries.
-            analogOutputSerialize.Units = (int)settings.Units;
-            analogOutputSerialize.WindowLocation = moduleForm.Location;
-            analogOutputSerialize.WindowSize = moduleForm.Size;
+            // Takes the lock that AssignValuesToSettings holds, so a record is not read while
+            // another is being applied.
+            lock (settings)
+            {
+                // Enum settings are stored as int and numeric settings as float, matching the casts
+                // used when the record is applied.
+                analogOutputSerialize.FunctionType = (int)settings["Function"].Value;
+                analogOutputSerialize.CommandName = (int)settings["CommandName"].Value;
+                analogOutputSerialize.CommandNameImp = (int)settings["CommandNameImp"].Value;
+                analogOutputSerialize.MaxCommand = (float)settings["MaxCommand"].Value;
+                analogOutputSerialize.VoltageForMaxCommand = (float)settings["VoltageForMaxCommand"].Value;
+                analogOutputSerialize.MinCommand = (float)settings["MinCommand"].Value;
+                analogOutputSerialize.VoltageForMinCommand = (float)settings["VoltageForMinCommand"].Value;
+                analogOutputSerialize.CommandStep = (float)settings["CommandStep"].Value;
+                analogOutputSerialize.CommandValue = (float)settings["CommandValue"].Value;
+                analogOutputSerialize.Waveform = (int)settings["Waveform"].Value;
+                analogOutputSerialize.Frequency = (float)settings["Frequency"].Value;
+                analogOutputSerialize.Amplitude = (float)settings["Amplitude"].Value;
+                analogOutputSerialize.Status = (int)settings["Status"].Value;
+                // Units is saved from the settings object itself rather than from the indexed entries.
+                analogOutputSerialize.Units = (int)settings.Units;
+                analogOutputSerialize.WindowLocation = moduleForm.Location;
+                analogOutputSerialize.WindowSize = moduleForm.Size;
+            }
         }
     }
 }

@@ -36,7 +36,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 
         public virtual int Initialize()
         {
-            base.Controls.Add(new LVAnalogOutputModuleForm(this.mParentWindow));
+            base.Controls.Add(this.moduleForm = new LVAnalogOutputModuleForm(this.mParentWindow));
             return 0;
         }
 

@@ -380,6 +380,9 @@ namespace RaltaLia.Instruments.LVAnalogOutput
                 // Only the Torque and WindSpeed commands depend on the unit system. Every other
                 // command keeps its numbers when the units change.
                 float factor;
+                // The command value is read before the range: the MaxCommand and MinCommand
+                // handlers hold it within the new range while it still is in the old units.
+                float oldCommandValue = (float)base["CommandValue"].Value;
 
                 switch ((Lib.CommandName)base["CommandName"].Value)
                 {
@@ -412,7 +415,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
                         // the new units. For example, a torque step of 0.3 becomes 0.3 * 8.850744
                         // = about 2.655.
                         base["CommandStep"].Value = (float)base["CommandStep"].Value * factor;
-                        base["CommandValue"].Value = (float)base["CommandValue"].Value * factor;
+                        base["CommandValue"].Value = oldCommandValue * factor;
 
                         break;
                     case Lib.CommandName.WindSpeed:
@@ -438,7 +441,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
                         base["MinCommand"].Value = (float)base["MinCommand"].Value * factor1;
 
                         base["CommandStep"].Value = (float)base["CommandStep"].Value * factor1;
-                        base["CommandValue"].Value = (float)base["CommandValue"].Value * factor1;
+                        base["CommandValue"].Value = oldCommandValue * factor1;
                         break;
                 }
             }
@@ -587,6 +590,12 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         /// <param name="args">not used.</param>
         protected void OnSettingsChanged(object sender, SettingEventArgs args)
         {
+            // The constructor's ChangeAOSettings can get here before the application exists:
+            // there is no device to write nor panel to update yet.
+            if (LVAnalogOutput.GetApp() == null)
+            {
+                return;
+            }
             LVAnalogOutputModule module = LVAnalogOutput.GetApp().Module;
             LVAnalogOutputModuleForm frm = (LVAnalogOutputModuleForm)module.ModuleForm;
             IFactory factory = module.AcqFactory;

@@ -12,7 +12,8 @@ public class HostTests
     [Fact]
     public void HostStartsTheInstrumentAndClosesItWithItsSavedState()
     {
-        var info = new ProcessStartInfo("mono", "InstrumentHost.exe 0 " + InstrumentHost.Program.FreePort())
+        int acqPort = InstrumentHost.Program.FreePort();
+        var info = new ProcessStartInfo("mono", "InstrumentHost.exe 0 " + acqPort)
         {
             WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
             UseShellExecute = false,
@@ -29,6 +30,14 @@ public class HostTests
                 List<string> start = ReadUntil(lines, "event Loaded: index 0");
                 Assert.Contains(start, l => l.StartsWith("connected to the instrument"));
                 Assert.Contains(start, l => l.StartsWith("AO1 function ")); // the load writes all settings
+
+                // Started with three arguments, an instrument drives AO1 of the first DAI.
+                info.Arguments = "LVAnalogOutput.exe tcp://localhost:" + acqPort + "/LVDacEmsAcq.rem 0 " + InstrumentHost.Program.FreePort();
+                using (Process second = Process.Start(info))
+                {
+                    ReadUntil(lines, "AO1 value 2047"); // its load reached the device
+                    second.Kill();
+                }
 
                 host.StandardInput.WriteLine("close");
                 List<string> close = ReadUntil(lines, "event Closing: index 0");

@@ -65,18 +65,23 @@ public class InstrumentTests : IClassFixture<InstrumentFixture>
     public void UnitsConvertTorqueBetweenSiAndImperialOnly() => instrument.Run(() =>
     {
         I.Reset();
-        // 0.3 N·m: its Imperial value, 2.655, stays under the SI maximum of 3 on the way back.
-        I.Ui(() => { I.S["CommandName"].Value = CommandName.Torque; I.S["CommandValue"].Value = 0.3f; });
+        // 1 N·m: its Imperial value, 8.85, is above the SI maximum of 3 on the way back.
+        I.Ui(() => { I.S["CommandName"].Value = CommandName.Torque; I.S["CommandValue"].Value = 1f; });
         I.Proxy.UnitsChanged((int)Units.Imperial);
         Assert.Equal(3 * 8.850744, (float)I.Get("MaxCommand"), 3);
         Assert.Equal(-3 * 8.850744, (float)I.Get("MinCommand"), 3);
         Assert.Equal(0.3 * 8.850744, (float)I.Get("CommandStep"), 3);
-        Assert.Equal(0.3 * 8.850744, (float)I.Get("CommandValue"), 3);
+        Assert.Equal(8.850744, (float)I.Get("CommandValue"), 3);
         Assert.Equal(3 * 8.850744, I.Panel.FirstKnobButton.MaxValue, 3);
         Assert.True(I.S["CommandNameImp"].Visible && !I.S["CommandName"].Visible);
         I.Proxy.UnitsChanged((int)Units.SI);
         Assert.Equal(3, (float)I.Get("MaxCommand"), 4);
-        Assert.Equal(0.3, (float)I.Get("CommandValue"), 4);
+        Assert.Equal(1, (float)I.Get("CommandValue"), 4);
+        // Wind speed likewise: 10 m/s is 22.4 mph, above the SI maximum of 12.
+        I.Ui(() => { I.S["CommandName"].Value = CommandName.WindSpeed; I.S["CommandValue"].Value = 10f; });
+        I.Proxy.UnitsChanged((int)Units.PartialImperial);
+        I.Proxy.UnitsChanged((int)Units.SI);
+        Assert.Equal(10, (float)I.Get("CommandValue"), 3);
         object max = I.Get("MaxCommand");
         I.Proxy.UnitsChanged((int)Units.PartialSI);
         Assert.Equal(max, I.Get("MaxCommand"));
@@ -144,6 +149,7 @@ public class InstrumentTests : IClassFixture<InstrumentFixture>
         I.Proxy.GetTableData(ref data);
         Assert.Equal(5, settings.Count);
         Assert.Equal(new[] { "Sine", "30", "5", "Stopped" }, data.Cast<string[]>().Select(e => e[1]));
+        Assert.Same(I.Form.AnalogOutputSettingsPanel, LVAnalogOutput.GetApp().Module.SettingsPanel);
     });
 
     [Fact]

@@ -2,7 +2,7 @@ using RaltaLia.AcqInterfaces;
 using RaltaLia.LVDacEms.LVEmsCommon;
 using RaltaLia.Localization;
 using RaltaLia.Settings;
-using Lib = RaltaLia.LVDacEms.LVEmsCommon.LVEmsAnalogOutput;
+using LVEmsAnalogOutput = RaltaLia.LVDacEms.LVEmsCommon.LVEmsAnalogOutput;
 using LVEmsCommon = RaltaLia.LVDacEms.LVEmsCommon;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -24,12 +24,12 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         /// </summary>
         public const int FunctionSettingsOrder = 1;
 
-        private Lib.FunctionType function;
-        private Lib.ButtonType buttonType;
-        private Lib.CommandName commandName;
-        private Lib.CommandNameImp commandNameImp;
+        private LVEmsAnalogOutput.FunctionType function;
+        private LVEmsAnalogOutput.ButtonType buttonType;
+        private LVEmsAnalogOutput.CommandName commandName;
+        private LVEmsAnalogOutput.CommandNameImp commandNameImp;
         private float commandValue;
-        private Lib.Waveform waveform;
+        private LVEmsAnalogOutput.Waveform waveform;
         private StartStopStatus status;
         private LVEmsGlobal.UnitsEnum unitType;
         private int module9063Index;
@@ -74,8 +74,8 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         /// <summary>
         /// Gets or sets the function.
         /// </summary>
-        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSelectionOrder, "FunctionSelection", "Function", ""), TypeConverter(typeof(EnumerationConverter)), Browsable(true), Localizable(true), ReadOnly(false), DefaultValue(Lib.FunctionType.DC)]
-        public Lib.FunctionType Function
+        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSelectionOrder, "FunctionSelection", "Function", ""), TypeConverter(typeof(EnumerationConverter)), Browsable(true), Localizable(true), ReadOnly(false), DefaultValue(LVEmsAnalogOutput.FunctionType.DC)]
+        public LVEmsAnalogOutput.FunctionType Function
         {
             get
             {
@@ -90,8 +90,8 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         /// <summary>
         /// Gets or sets the command.
         /// </summary>
-        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSettingsOrder, "FunctionSettings", "CommandName", ""), TypeConverter(typeof(EnumerationConverter)), Browsable(true), Localizable(true), ReadOnly(false), DefaultValue(Lib.CommandName.Voltage)]
-        public Lib.CommandName CommandName
+        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSettingsOrder, "FunctionSettings", "CommandName", ""), TypeConverter(typeof(EnumerationConverter)), Browsable(true), Localizable(true), ReadOnly(false), DefaultValue(LVEmsAnalogOutput.CommandName.Voltage)]
+        public LVEmsAnalogOutput.CommandName CommandName
         {
             get
             {
@@ -106,8 +106,8 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         /// <summary>
         /// Gets or sets the button type.
         /// </summary>
-        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSettingsOrder, "FunctionSettings", "ButtonType", ""), TypeConverter(typeof(EnumerationConverter)), Browsable(true), Localizable(true), ReadOnly(false), DefaultValue(Lib.ButtonType.Potentiometer)]
-        public Lib.ButtonType ButtonType
+        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSettingsOrder, "FunctionSettings", "ButtonType", ""), TypeConverter(typeof(EnumerationConverter)), Browsable(true), Localizable(true), ReadOnly(false), DefaultValue(LVEmsAnalogOutput.ButtonType.Potentiometer)]
+        public LVEmsAnalogOutput.ButtonType ButtonType
         {
             get
             {
@@ -122,8 +122,8 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         /// <summary>
         /// Gets or sets the command for the Imperial system units.
         /// </summary>
-        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSettingsOrder, "FunctionSettings", "CommandName", ""), TypeConverter(typeof(EnumerationConverter)), Browsable(true), Localizable(true), ReadOnly(false), DefaultValue(Lib.CommandNameImp.Voltage)]
-        public Lib.CommandNameImp CommandNameImp
+        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSettingsOrder, "FunctionSettings", "CommandName", ""), TypeConverter(typeof(EnumerationConverter)), Browsable(true), Localizable(true), ReadOnly(false), DefaultValue(LVEmsAnalogOutput.CommandNameImp.Voltage)]
+        public LVEmsAnalogOutput.CommandNameImp CommandNameImp
         {
             get
             {
@@ -235,8 +235,8 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         /// <summary>
         /// Gets or sets the waveform.
         /// </summary>
-        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSettingsOrder, "FunctionSettings", "Waveform", ""), TypeConverter(typeof(EnumerationConverter)), Browsable(true), Localizable(true), ReadOnly(false), DefaultValue(Lib.Waveform.Sine)]
-        public Lib.Waveform Waveform
+        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSettingsOrder, "FunctionSettings", "Waveform", ""), TypeConverter(typeof(EnumerationConverter)), Browsable(true), Localizable(true), ReadOnly(false), DefaultValue(LVEmsAnalogOutput.Waveform.Sine)]
+        public LVEmsAnalogOutput.Waveform Waveform
         {
             get
             {
@@ -312,10 +312,10 @@ namespace RaltaLia.Instruments.LVAnalogOutput
             switch (name)
             {
                 case "Function":
-                        ctrl.SetAnalogOutputFunction(frm.AnalogOutputIndex, (Lib.FunctionType)this["Function"].Value);
+                        ctrl.SetAnalogOutputFunction(frm.AnalogOutputIndex, (LVEmsAnalogOutput.FunctionType)this["Function"].Value);
                         break;
                 case "Waveform":
-                        ctrl.SetAnalogOutputWaveform(frm.AnalogOutputIndex, (Lib.Waveform)this["Waveform"].Value);
+                        ctrl.SetAnalogOutputWaveform(frm.AnalogOutputIndex, (LVEmsAnalogOutput.Waveform)this["Waveform"].Value);
                         break;
                 case "Frequency":
                         ctrl.SetAnalogOuputFrequency(frm.AnalogOutputIndex, (float)this["Frequency"].Value);
@@ -384,9 +384,9 @@ namespace RaltaLia.Instruments.LVAnalogOutput
                 // handlers hold it within the new range while it still is in the old units.
                 float oldCommandValue = (float)base["CommandValue"].Value;
 
-                switch ((Lib.CommandName)base["CommandName"].Value)
+                switch ((LVEmsAnalogOutput.CommandName)base["CommandName"].Value)
                 {
-                    case Lib.CommandName.Torque:
+                    case LVEmsAnalogOutput.CommandName.Torque:
                         if ((units == LVEmsGlobal.UnitsEnum.Imperial)
                                     || (units == LVEmsGlobal.UnitsEnum.PartialImperial))
                         {
@@ -418,7 +418,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
                         base["CommandValue"].Value = oldCommandValue * factor;
 
                         break;
-                    case Lib.CommandName.WindSpeed:
+                    case LVEmsAnalogOutput.CommandName.WindSpeed:
                         float factor1;
                         if ((units == LVEmsGlobal.UnitsEnum.Imperial)
                                      || (units == LVEmsGlobal.UnitsEnum.PartialImperial))
@@ -467,9 +467,9 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         /// </summary>
         public void UpdateCommandName()
         {
-            switch ((Lib.CommandName)base["CommandName"].Value)
+            switch ((LVEmsAnalogOutput.CommandName)base["CommandName"].Value)
             {
-                case Lib.CommandName.Voltage:
+                case LVEmsAnalogOutput.CommandName.Voltage:
                     base["MaxCommand"].SetDisplayName(Instruments.LVAnalogOutput.Resources.Translation.Strings.MaxCommand + " (V)");
 
                     base["MinCommand"].SetDisplayName(Instruments.LVAnalogOutput.Resources.Translation.Strings.MinCommand + " (V)");
@@ -479,7 +479,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
                     base["CommandValue"].SetDisplayName(LVEmsCommon.Resources.Translation.Strings.AOCmdNameVoltage);
                     break;
 
-                case Lib.CommandName.Current:
+                case LVEmsAnalogOutput.CommandName.Current:
                     base["MaxCommand"].SetDisplayName(Instruments.LVAnalogOutput.Resources.Translation.Strings.MaxCommand + " (A)");
 
                     base["MinCommand"].SetDisplayName(Instruments.LVAnalogOutput.Resources.Translation.Strings.MinCommand + " (A)");
@@ -489,7 +489,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
                     base["CommandValue"].SetDisplayName(LVEmsCommon.Resources.Translation.Strings.AOCmdNameCurrent);
                     break;
 
-                case Lib.CommandName.Speed:
+                case LVEmsAnalogOutput.CommandName.Speed:
                     base["MaxCommand"].SetDisplayName(Instruments.LVAnalogOutput.Resources.Translation.Strings.MaxCommand + " (r/min)");
 
                     base["MinCommand"].SetDisplayName(Instruments.LVAnalogOutput.Resources.Translation.Strings.MinCommand + " (r/min)");
@@ -499,7 +499,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
                     base["CommandValue"].SetDisplayName(LVEmsCommon.Resources.Translation.Strings.AOCmdNameSpeed);
                     break;
 
-                case Lib.CommandName.Torque:
+                case LVEmsAnalogOutput.CommandName.Torque:
                     // Torque and wind speed are the only commands whose labels depend on the unit
                     // system. Every other quantity uses a fixed unit string.
                     if ((this.unitType == LVEmsGlobal.UnitsEnum.SI) || (this.unitType == LVEmsGlobal.UnitsEnum.PartialSI))
@@ -524,7 +524,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
                     }
                     break;
 
-                case Lib.CommandName.Frequency:
+                case LVEmsAnalogOutput.CommandName.Frequency:
                     base["MaxCommand"].SetDisplayName(Instruments.LVAnalogOutput.Resources.Translation.Strings.MaxCommand + " (Hz)");
 
                     base["MinCommand"].SetDisplayName(Instruments.LVAnalogOutput.Resources.Translation.Strings.MinCommand + " (Hz)");
@@ -533,7 +533,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 
                     base["CommandValue"].SetDisplayName(LVEmsCommon.Resources.Translation.Strings.AOCmdNameFrequency);
                     break;
-                case Lib.CommandName.Ratio:
+                case LVEmsAnalogOutput.CommandName.Ratio:
                     base["MaxCommand"].SetDisplayName(Instruments.LVAnalogOutput.Resources.Translation.Strings.MaxCommand + " (%)");
 
                     base["MinCommand"].SetDisplayName(Instruments.LVAnalogOutput.Resources.Translation.Strings.MinCommand + " (%)");
@@ -542,7 +542,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 
                     base["CommandValue"].SetDisplayName(LVEmsCommon.Resources.Translation.Strings.AOCmdNameRatio);
                     break;
-                case Lib.CommandName.Angle:
+                case LVEmsAnalogOutput.CommandName.Angle:
                     base["MaxCommand"].SetDisplayName(Instruments.LVAnalogOutput.Resources.Translation.Strings.MaxCommand + " (°)");
 
                     base["MinCommand"].SetDisplayName(Instruments.LVAnalogOutput.Resources.Translation.Strings.MinCommand + " (°)");
@@ -551,7 +551,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 
                     base["CommandValue"].SetDisplayName(LVEmsCommon.Resources.Translation.Strings.AOCmdNameAngle);
                     break;
-                case Lib.CommandName.WindSpeed:
+                case LVEmsAnalogOutput.CommandName.WindSpeed:
                     if ((this.unitType == LVEmsGlobal.UnitsEnum.SI) || (this.unitType == LVEmsGlobal.UnitsEnum.PartialSI))
                     {
                         base["MaxCommand"].SetDisplayName(Instruments.LVAnalogOutput.Resources.Translation.Strings.MaxCommand + " (m/s)");
@@ -620,9 +620,9 @@ namespace RaltaLia.Instruments.LVAnalogOutput
                     // other, so their members must match in order. The copy runs only when they
                     // differ, which stops the two change handlers from calling each other without
                     // end.
-                    if ((Lib.CommandNameImp)base["CommandNameImp"].Value != (Lib.CommandNameImp)base["CommandName"].Value)
+                    if ((LVEmsAnalogOutput.CommandNameImp)base["CommandNameImp"].Value != (LVEmsAnalogOutput.CommandNameImp)base["CommandName"].Value)
                     {
-                        base["CommandNameImp"].Value = (Lib.CommandNameImp)base["CommandName"].Value;
+                        base["CommandNameImp"].Value = (LVEmsAnalogOutput.CommandNameImp)base["CommandName"].Value;
                     }
                     // Choosing a new command resets the ranges, the defaults and the voltage
                     // mapping to the preset for that quantity. CommandValue is then clamped into
@@ -644,10 +644,10 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 
                     // This mirrors the CommandName case. Setting CommandName here raises that
                     // handler, and that handler then runs ChangeAOSettings and does the clamping.
-                    if ((Lib.CommandName)base["CommandName"].Value 
-                        != (Lib.CommandName)base["CommandNameImp"].Value)
+                    if ((LVEmsAnalogOutput.CommandName)base["CommandName"].Value 
+                        != (LVEmsAnalogOutput.CommandName)base["CommandNameImp"].Value)
                     {
-                        base["CommandName"].Value = (Lib.CommandName)base["CommandNameImp"].Value;
+                        base["CommandName"].Value = (LVEmsAnalogOutput.CommandName)base["CommandNameImp"].Value;
                     }
 
                     break;
@@ -762,7 +762,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 
             switch (this.function)
             {
-                case Lib.FunctionType.DC: //DC
+                case LVEmsAnalogOutput.FunctionType.DC: //DC
                     this["ButtonType"].Visible = true;
 
                     // The SI family sees the CommandName list and the Imperial family sees the
@@ -786,7 +786,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 
                     break;
 
-                case Lib.FunctionType.Shape://Shape
+                case LVEmsAnalogOutput.FunctionType.Shape://Shape
                     this["Waveform"].Visible = true;
                     this["Frequency"].Visible = true;
                     this["Amplitude"].Visible = true;

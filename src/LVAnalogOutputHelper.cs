@@ -34,17 +34,16 @@ namespace RaltaLia.Instruments.LVAnalogOutput
             // When called off the UI thread, the call is re-queued on the form's thread with
             // BeginInvoke and returns at once, so the caller does not wait for the settings to be
             // applied.
-            if (LVAnalogOutput.GetApp().MainForm.InvokeRequired)
+            LVAnalogOutputModuleForm moduleForm = (LVAnalogOutputModuleForm)LVAnalogOutput.GetApp().MainForm;
+            if (moduleForm.InvokeRequired)
             {
-                LVAnalogOutputModuleForm moduleForm = (LVAnalogOutputModuleForm)LVAnalogOutput.GetApp().MainForm;
                 moduleForm.BeginInvoke(new MethodInvoker_AssignValuesToSettings(AssignValuesToSettings), new object[] { analogOutputDeserialize });
                 return;
             }
-            LVAnalogOutputModuleForm moduleForm2 = (LVAnalogOutputModuleForm)LVAnalogOutput.GetApp().MainForm;
-            LVAnalogOutputSettings settings = moduleForm2.SettingsAnalogOutput;
+            LVAnalogOutputSettings settings = moduleForm.SettingsAnalogOutput;
             // Window geometry is set outside the settings lock, before the channel values.
-            moduleForm2.Location = analogOutputDeserialize.WindowLocation;
-            moduleForm2.Size = analogOutputDeserialize.WindowSize;
+            moduleForm.Location = analogOutputDeserialize.WindowLocation;
+            moduleForm.Size = analogOutputDeserialize.WindowSize;
             // Locks the settings object so all channel values are replaced as one step against
             // other code that locks the same object.
             lock (settings)

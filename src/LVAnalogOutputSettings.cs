@@ -419,29 +419,28 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 
                         break;
                     case LVEmsAnalogOutput.CommandName.WindSpeed:
-                        float factor1;
                         if ((units == LVEmsGlobal.UnitsEnum.Imperial)
                                      || (units == LVEmsGlobal.UnitsEnum.PartialImperial))
                         {
                             // Multiplies SI wind speed figures to give Imperial ones, and
                             // 0.4473072 reverses it. The two factors multiply to about 1.
-                            factor1 = 2.2356f;
+                            factor = 2.2356f;
                         }
                         else
                         {
-                            factor1 = 0.4473072f;
+                            factor = 0.4473072f;
                         }
 
-                        base["MaxCommand"].Bottom = (float)base["MaxCommand"].Bottom * factor1;
-                        base["MaxCommand"].Up = (float)base["MaxCommand"].Up * factor1;
-                        base["MaxCommand"].Value = (float)base["MaxCommand"].Value * factor1;
+                        base["MaxCommand"].Bottom = (float)base["MaxCommand"].Bottom * factor;
+                        base["MaxCommand"].Up = (float)base["MaxCommand"].Up * factor;
+                        base["MaxCommand"].Value = (float)base["MaxCommand"].Value * factor;
 
-                        base["MinCommand"].Bottom = (float)base["MinCommand"].Bottom * factor1;
-                        base["MinCommand"].Up = (float)base["MinCommand"].Up * factor1;
-                        base["MinCommand"].Value = (float)base["MinCommand"].Value * factor1;
+                        base["MinCommand"].Bottom = (float)base["MinCommand"].Bottom * factor;
+                        base["MinCommand"].Up = (float)base["MinCommand"].Up * factor;
+                        base["MinCommand"].Value = (float)base["MinCommand"].Value * factor;
 
-                        base["CommandStep"].Value = (float)base["CommandStep"].Value * factor1;
-                        base["CommandValue"].Value = oldCommandValue * factor1;
+                        base["CommandStep"].Value = (float)base["CommandStep"].Value * factor;
+                        base["CommandValue"].Value = oldCommandValue * factor;
                         break;
                 }
             }

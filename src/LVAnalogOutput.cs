@@ -52,7 +52,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 		// Public access to module
 		public RaltaLia.AcqInterfaces.IFactory AcqFactory
 		{
-			get { return (RaltaLia.AcqInterfaces.IFactory)mAcqFactory; }
+			get { return mAcqFactory; }
 		}
 
 		public LVAnalogOutputModule Module
@@ -138,7 +138,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 				var analogOutputSettings = analogOutputModuleForm.SettingsAnalogOutput;
 				LVAnalogOutputSerializable lAnalog = new LVAnalogOutputSerializable();
 				analogOutputModule.GetSettings(ref lAnalog, analogOutputSettings);
-				SavingState(new LVSavedStateEventArgs(lAnalog, lAnalog.GetType(), ((LVAnalogOutputModuleForm) analogOutputModuleForm).AnalogOutputIndex));
+				SavingState(new LVSavedStateEventArgs(lAnalog, lAnalog.GetType(), analogOutputModuleForm.AnalogOutputIndex));
 			}
 		}
 		

@@ -22,10 +22,10 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 			switch (interfaceName)
 			{
 				case "IInstrument":
-					returnedObj = (LVAnalogOutput)LVApp.GetApp(typeof(LVAnalogOutput));
+					returnedObj = LVApp.GetApp(typeof(LVAnalogOutput));
 					break;
 				case "IWindowsFormProxy":
-					mainForm = ((LVApp)LVAnalogOutput.GetApp()).MainForm;
+					mainForm = LVAnalogOutput.GetApp().MainForm;
 					if (mainForm != null)
 					{
 						returnedObj = new LVAnalogOutputFormProxy(mainForm);
@@ -62,7 +62,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 			if (!mInstrumentIsClosing) // Doesn't need to set language if already called Closing
 			{
 				LVLanguage.SetLanguage(language);
-				((LVApp)LVAnalogOutput.GetApp()).Settings[0].Value = language; // Language is the first setting
+				LVAnalogOutput.GetApp().Settings[0].Value = language; // Language is the first setting
 			}
 		}
 

@@ -249,11 +249,11 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 
             if (type == FunctionType.CommandButton)
             {
-                moduleForm.SettingsAnalogOutput["CommandValue"].Value = (float)this.firstKnobButton.Value;
+                moduleForm.SettingsAnalogOutput["CommandValue"].Value = this.firstKnobButton.Value;
             }
             else
             {
-                moduleForm.SettingsAnalogOutput["Frequency"].Value = (float)this.firstKnobButton.Value;
+                moduleForm.SettingsAnalogOutput["Frequency"].Value = this.firstKnobButton.Value;
             }
         }
 
@@ -269,7 +269,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
             }
             else
             {
-                moduleForm.SettingsAnalogOutput["Amplitude"].Value = (float)this.secondKnobButton.Value;
+                moduleForm.SettingsAnalogOutput["Amplitude"].Value = this.secondKnobButton.Value;
             }
         }
 

@@ -251,7 +251,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         /// <summary>
         /// Gets or sets the frequency.
         /// </summary>
-        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSettingsOrder, "FunctionSettings", "Frequency", ""), TypeConverter(typeof(FloatTypeConverter)), Browsable(true), Localizable(true), Validation(typeof(float), 0.0f, 100.0f, "0", false), ReadOnly(false), Step(10.0f, 1.0f), DefaultValue((float)30.0f)]
+        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSettingsOrder, "FunctionSettings", "Frequency", ""), TypeConverter(typeof(FloatTypeConverter)), Browsable(true), Localizable(true), Validation(typeof(float), 0.0f, 100.0f, "0", false), ReadOnly(false), Step(10.0f, 1.0f), DefaultValue(30.0f)]
         public float Frequency
         {
             get
@@ -267,7 +267,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         /// <summary>
         /// Gets or sets the amplitude.
         /// </summary>
-        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSettingsOrder, "FunctionSettings", "Amplitude", ""), TypeConverter(typeof(FloatTypeConverter)), Browsable(true), Localizable(true), Validation(typeof(float), 0.0f, 10.0f, "0.0", false), ReadOnly(false), Step(1.0f, 0.1f), DefaultValue((float)5.0f)]
+        [RaltaLia.Settings.Translation("RaltaLia.Instruments.LVAnalogOutput.Resources.Translation.Strings", FunctionSettingsOrder, "FunctionSettings", "Amplitude", ""), TypeConverter(typeof(FloatTypeConverter)), Browsable(true), Localizable(true), Validation(typeof(float), 0.0f, 10.0f, "0.0", false), ReadOnly(false), Step(1.0f, 0.1f), DefaultValue(5.0f)]
         public float Amplitude
         {
             get
@@ -952,7 +952,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 
             IEmsDaiController ctrl = (IEmsDaiController)factory.GetMultiInstanceOf(typeof(IEmsDaiController), this.module9063Index);
 
-            int index = ((LVAnalogOutputModuleForm)module.ModuleForm).AnalogOutputIndex;
+            int index = frm.AnalogOutputIndex;
 
             float min = (float)base["MinCommand"].Value;
             float max = (float)base["MaxCommand"].Value;

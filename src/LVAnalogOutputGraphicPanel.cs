@@ -295,8 +295,6 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         /// </summary>
         private void OnSettingsChanged(object obj, SettingEventArgs args)
         {
-            LVAnalogOutputSettings appSettings = this.moduleForm.SettingsAnalogOutput;
-
             switch (args.Setting.Name)
             {
                 case "Function":

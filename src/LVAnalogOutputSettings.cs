@@ -339,10 +339,6 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         /// </summary>
         public override void WriteAllSettings()
         {
-            LVModule module = LVAnalogOutput.GetApp().Module;
-            IFactory factory = module.AcqFactory;
-            IEmsDaiController ctrl = (IEmsDaiController)factory.GetMultiInstanceOf(typeof(IEmsDaiController), this.module9063Index);
-
             // Function is written first, so the later Waveform, Frequency, Amplitude and Status
             // writes go to a channel that is already in the right mode.
             this.WriteSetting("Function");
@@ -595,10 +591,6 @@ namespace RaltaLia.Instruments.LVAnalogOutput
             {
                 return;
             }
-            LVAnalogOutputModule module = LVAnalogOutput.GetApp().Module;
-            LVAnalogOutputModuleForm frm = (LVAnalogOutputModuleForm)module.ModuleForm;
-            IFactory factory = module.AcqFactory;
-            IEmsDaiController ctrl = (IEmsDaiController)factory.GetMultiInstanceOf(typeof(IEmsDaiController), this.module9063Index);
 
             // The device is written before the checks below run. A value that is later rejected
             // still reaches the hardware for a moment, until the restored value is written in
@@ -736,9 +728,6 @@ namespace RaltaLia.Instruments.LVAnalogOutput
         /// </summary>
         private void UpdateInterface()
         {
-            LVAnalogOutputModule module = LVAnalogOutput.GetApp().Module;
-            LVAnalogOutputModuleForm frm = (LVAnalogOutputModuleForm)module.ModuleForm;
-
             // Every item is hidden first. Then only the items of the current function are shown,
             // so nothing from the other function stays visible.
             this["ButtonType"].Visible = false;

@@ -50,9 +50,9 @@ namespace RaltaLia.Instruments.LVAnalogOutput
             {
                 settings["Function"].Value = (LVEmsAnalogOutput.FunctionType)(analogOutputDeserialize.FunctionType);
                 // The two command names are written in opposite order depending on Units: with
-                // Units 0 or 1 the CommandNameImp value goes in first, otherwise CommandName does.
+                // SI or PartialSI the CommandNameImp value goes in first, otherwise CommandName does.
                 // Keep the order per branch if either setter depends on the other.
-                if (analogOutputDeserialize.Units == 0 || analogOutputDeserialize.Units == 1)
+                if (analogOutputDeserialize.Units == (int)LVEmsGlobal.UnitsEnum.SI || analogOutputDeserialize.Units == (int)LVEmsGlobal.UnitsEnum.PartialSI)
                 {
                     settings["CommandNameImp"].Value = (LVEmsAnalogOutput.CommandNameImp)(analogOutputDeserialize.CommandNameImp);
                     settings["CommandName"].Value = (LVEmsAnalogOutput.CommandName)(analogOutputDeserialize.CommandName);

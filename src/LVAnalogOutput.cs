@@ -23,12 +23,12 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 		protected LVAppSettings appSettings;
 		protected static Type analogOutputType;
 		
-		public LVAnalogOutput(LVAnalogOutputModule analogOutputModule, string uri, string ahMainWnd, int no)
+		public LVAnalogOutput(LVAnalogOutputModule analogOutputModule, string uri, string ahMainWnd, int analogOutputIndex)
 				  : base((RaltaLia.AcqInterfaces.IFactory)Activator.GetObject(typeof(RaltaLia.AcqInterfaces.IFactory), uri), ahMainWnd)
 		{
 			InitRemoteService(typeof(LVAnalogOutput), typeof(LVAnalogOutputFactory), analogOutputModule.ClientPort);
 		    mMainForm = analogOutputModule.ModuleForm;
-			((LVAnalogOutputModuleForm)mMainForm).AnalogOutputIndex = no;
+			((LVAnalogOutputModuleForm)mMainForm).AnalogOutputIndex = analogOutputIndex;
 			module = analogOutputModule;
 			analogOutputType = GetType();
 			mSettings = new LVAppSettings();
@@ -136,9 +136,9 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 				var analogOutputModule = LVAnalogOutput.GetApp().Module;
 				var analogOutputModuleForm = (LVAnalogOutputModuleForm) analogOutputModule.ModuleForm;
 				var analogOutputSettings = analogOutputModuleForm.SettingsAnalogOutput;
-				LVAnalogOutputSerializable lAnalog = new LVAnalogOutputSerializable();
-				analogOutputModule.GetSettings(ref lAnalog, analogOutputSettings);
-				SavingState(new LVSavedStateEventArgs(lAnalog, lAnalog.GetType(), analogOutputModuleForm.AnalogOutputIndex));
+				LVAnalogOutputSerializable analogOutputSerialize = new LVAnalogOutputSerializable();
+				analogOutputModule.GetSettings(ref analogOutputSerialize, analogOutputSettings);
+				SavingState(new LVSavedStateEventArgs(analogOutputSerialize, analogOutputSerialize.GetType(), analogOutputModuleForm.AnalogOutputIndex));
 			}
 		}
 		

@@ -92,16 +92,16 @@ namespace RaltaLia.Instruments.LVAnalogOutput
 
         private void OnSliderValueChanged(object sender, EventArgs e)
         {
-            float newValue, range, val;
+            float newValue, commandRange, sliderRange;
 
-            val = this.trackBar.Maximum - this.trackBar.Minimum;
-            range = (float)this.moduleForm.SettingsAnalogOutput["MaxCommand"].Value - (float)this.moduleForm.SettingsAnalogOutput["MinCommand"].Value;
+            sliderRange = this.trackBar.Maximum - this.trackBar.Minimum;
+            commandRange = (float)this.moduleForm.SettingsAnalogOutput["MaxCommand"].Value - (float)this.moduleForm.SettingsAnalogOutput["MinCommand"].Value;
 
             // This maps the slider position linearly onto MinCommand..MaxCommand. UpdateSlider
             // sets the slider range to ten times those bounds, so the result is the position
             // divided by ten. For example, with MinCommand -10 and MaxCommand 10 the range is
             // -100..100, and position 25 gives -10 + (25 - -100) * 20 / 200 = 2.5.
-            newValue = (float)this.moduleForm.SettingsAnalogOutput["MinCommand"].Value + (this.trackBar.Value - this.trackBar.Minimum) * range / val;
+            newValue = (float)this.moduleForm.SettingsAnalogOutput["MinCommand"].Value + (this.trackBar.Value - this.trackBar.Minimum) * commandRange / sliderRange;
             this.moduleForm.SettingsAnalogOutput["CommandValue"].Value = newValue;
         }
 

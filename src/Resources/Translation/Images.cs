@@ -18,7 +18,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput.Resources.Translation
         /// Computed once per process, so a change in the entry assembly's folder is never seen
         /// afterwards.
         /// </summary>
-        private static string entryAssemblyName = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location) + "\\";
+        private static string entryAssemblyFolder = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location) + "\\";
         #endregion
 
         #region Helper Methods
@@ -34,7 +34,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput.Resources.Translation
 
                 // For "de" the path is <exe folder>\de\LVAnalogOutput.ExternalRes.dll, since res
                 // already begins with a backslash.
-                return entryAssemblyName + Culture + res;
+                return entryAssemblyFolder + Culture + res;
             }
         }
         internal static Assembly ResAssembly
@@ -52,7 +52,7 @@ namespace RaltaLia.Instruments.LVAnalogOutput.Resources.Translation
                     // If the culture assembly is missing, the English copy is loaded instead. If
                     // that is missing too, the FileNotFoundException reaches the caller. Other
                     // load errors are not caught.
-                    assb = System.Reflection.Assembly.LoadFrom(entryAssemblyName + "en\\" + res);
+                    assb = System.Reflection.Assembly.LoadFrom(entryAssemblyFolder + "en\\" + res);
                     Trace.WriteLine("LVAnalogOutputImageRes: " + exAssembly.ToString());
                 }
                 return assb;
